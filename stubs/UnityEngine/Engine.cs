@@ -10,7 +10,7 @@ namespace UnityEngine
     public static class Engine
     {
         public const float deltaTime = 0.02f;
-        public static List<(string name, Action build)> scenes = new List<(string name, Action build)>();
+        public static List<(string name, Action build)> scenes;
         public static List<GameObject> objects = new List<GameObject>();
         public static bool quit;
         internal static List<(MonoBehaviour owner, IEnumerator routine, double wake)> coroutines = new List<(MonoBehaviour owner, IEnumerator routine, double wake)>();
