@@ -129,6 +129,17 @@ public class JuegoTests
         Assert.True(bicho.GetComponent<Collider2D>().isTrigger);
         Jugar("10");
         Assert.True(bicho.completed);
+        Assert.True(Buscar<FernetController>().getHP() < 20000);
+
+        Jugar("LoadMain", "CambiarEscena Juego");
+        GameManager manager = Buscar<GameManager>();
+        manager.enemySpawns.RemoveAt(1);
+        manager.plataforms.RemoveAt(1);
+        manager.enemySpawns[0].transform.position += new Vector3(0, 3, 0);
+        Jugar("11");
+        bicho = Bichos().Single();
+        Assert.False(bicho.completed);
+        Assert.True(bicho.transform.position.x < -3);
     }
 
     [Fact]
@@ -224,6 +235,16 @@ public class JuegoTests
         Assert.False(bicho.gameObject.activeSelf);
         Assert.False(caja.activeSelf);
         Assert.True(efecto.activeSelf);
+
+        Jugar("LoadMain", "CambiarEscena Juego");
+
+        for (int segundo = 0; segundo < 60 && !salida.ToString().Contains("¡La oleada 2"); segundo++)
+        {
+            Jugar("1");
+            Array.ForEach(Bichos(), b => b.transform.position = new Vector3(20, -8, 0));
+        }
+
+        Assert.Contains("announcer: ¡La oleada 2 comenzará en 10 segundos!", salida.ToString());
     }
 
     [Fact]

@@ -34,6 +34,7 @@ public class EnemyController : MonoBehaviour
     private int frames2;
     private int dir;
     private Vector3 lastPos;
+    private Vector3 startPos;
     private Animator animator;
     private bool firstMove = true;
 
@@ -92,6 +93,7 @@ public class EnemyController : MonoBehaviour
 
         rb = GetComponent<Rigidbody2D>();
         lastPos = transform.position;
+        startPos = transform.position;
 
         if (targetPlataform != null)
         {
@@ -220,7 +222,7 @@ public class EnemyController : MonoBehaviour
                 moveHorizontallyTo(new Vector2(-transform.position.x, -Mathf.Abs(transform.position.y)), ForceMode2D.Force, 1.5f);
             }
 
-            if (transform.position.y < lastPos.y - 1)
+            if (transform.position.y < startPos.y - 1)
             {
                 childPlataform = null;
                 firstMove = false;
@@ -480,6 +482,7 @@ public class EnemyController : MonoBehaviour
             rb.isKinematic = true;
             completed = true;
             Stick();
+            StartCoroutine(drink());
         }
     }
 

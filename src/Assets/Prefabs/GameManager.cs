@@ -377,6 +377,15 @@ public class GameManager : MonoBehaviour
         {
             killEnemy(getControllerByID(eController.lastHitter));
         }
+        else
+        {
+            currentEnemies--;
+
+            if (waveEnemies < 1 && currentEnemies < 1)
+            {
+                endWave();
+            }
+        }
 
 
         activeEnemies.Remove(eController);
