@@ -316,7 +316,7 @@ public class GameManager : MonoBehaviour
             controller.addWaveUse();
         }
 
-        getTextByID(controller.numero).text = "Puntuación: " + controller.score;
+        getScoreByID(controller.numero).text = "Puntuación: " + controller.score;
         currentEnemies--;
 
         if (waveEnemies < 1 && currentEnemies < 1)
@@ -332,9 +332,9 @@ public class GameManager : MonoBehaviour
         {
             getControllerByID(ID).generateHandicap();
             getHandicapByID(ID).text = "Handicap: " + getControllerByID(ID).handicap;
-            int looserID = ID == 1 ? 2 : 1;
-            getControllerByID(looserID).handicap = JugadorScript.Handicap.None;
-            getHandicapByID(looserID).text = string.Empty;
+            int winnerID = ID == 1 ? 2 : 1;
+            getControllerByID(winnerID).handicap = JugadorScript.Handicap.None;
+            getHandicapByID(winnerID).text = string.Empty;
 
             reLoop();
 
@@ -413,7 +413,7 @@ public class GameManager : MonoBehaviour
         return id == 1 ? controller1 : controller2;
     }
 
-    private Text getTextByID(int id)
+    private Text getScoreByID(int id)
     {
         return id == 1 ? score1 : score2;
     }
