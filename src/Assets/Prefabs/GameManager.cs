@@ -194,7 +194,7 @@ public class GameManager : MonoBehaviour
         enemyCount = 0;
         currentEnemies = 0;
         announcer.text = string.Empty;
-        waveEnemies = (int) (5 + wave * wave / 2);
+        waveEnemies = 5 + wave * wave / 2;
         capMonsters = 3 + wave;
         spawnCooldown = 3f / (wave * wave / 2f) * wave;
         currentSpawnCooldown = 0;
