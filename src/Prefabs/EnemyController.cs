@@ -30,8 +30,8 @@ public class EnemyController : MonoBehaviour
     private GameObject fernet;
     private bool forceMode;
     private Rigidbody2D rb;
-    private int frames;
-    private int frames2;
+    private int stillFrames;
+    private int dirFrames;
     private int dir;
     private Vector3 lastPos;
     private Vector3 startPos;
@@ -148,13 +148,13 @@ public class EnemyController : MonoBehaviour
         {
             if (dir != -1)
             {
-                frames2 = 0;
+                dirFrames = 0;
                 dir = -1;
             }
 
-            frames2++;
+            dirFrames++;
 
-            if (frames > 5)
+            if (stillFrames > 5)
             {
                 falling(dir);
             }
@@ -163,13 +163,13 @@ public class EnemyController : MonoBehaviour
         {
             if (dir != 1)
             {
-                frames2 = 0;
+                dirFrames = 0;
                 dir = 1;
             }
 
-            frames2++;
+            dirFrames++;
 
-            if (frames > 5)
+            if (stillFrames > 5)
             {
                 falling(dir);
             }
@@ -178,7 +178,7 @@ public class EnemyController : MonoBehaviour
         {
             if (dir != 0)
             {
-                frames2 = 0;
+                dirFrames = 0;
                 dir = 0;
             }
         }
@@ -187,16 +187,16 @@ public class EnemyController : MonoBehaviour
         {
             if (lastPos == transform.position)
             {
-                frames++;
+                stillFrames++;
             }
             else
             {
-                frames = 0;
+                stillFrames = 0;
             }
 
 
 
-            if (frames > 10)
+            if (stillFrames > 10)
             {
                 GhostMode();
             }
@@ -530,7 +530,7 @@ public class EnemyController : MonoBehaviour
 
         float absoluteX = Mathf.Abs(forcing.x);
         float absoluteY = Mathf.Abs(forcing.y);
-        float vTransformer = ghostVelocity * 1.5f;
+        float topGhostVelocity = ghostVelocity * 1.5f;
 
         if (absoluteX < 0.5 && absoluteY > 0.5)
         {
@@ -541,23 +541,23 @@ public class EnemyController : MonoBehaviour
             forcing.y = 0;
         }
 
-        if (absoluteX > ghostVelocity * 1.5 || absoluteY > vTransformer)
+        if (absoluteX > topGhostVelocity || absoluteY > topGhostVelocity)
         {
             if (absoluteX > absoluteY)
             {
-                forcing.y = vTransformer / forcing.x * forcing.y * forcing.x > 0 ? 1 : -1;
-                forcing.x = forcing.x > 0 ? vTransformer : -vTransformer;
+                forcing.y = topGhostVelocity / forcing.x * forcing.y * forcing.x > 0 ? 1 : -1;
+                forcing.x = forcing.x > 0 ? topGhostVelocity : -topGhostVelocity;
 
             }
             else if (absoluteY > absoluteX)
             {
-                forcing.x = vTransformer / forcing.y * forcing.x * forcing.y > 0 ? 1 : -1;
-                forcing.y = forcing.y > 0 ? vTransformer : -vTransformer;
+                forcing.x = topGhostVelocity / forcing.y * forcing.x * forcing.y > 0 ? 1 : -1;
+                forcing.y = forcing.y > 0 ? topGhostVelocity : -topGhostVelocity;
             }
             else
             {
-                forcing.x = forcing.x > 0 ? vTransformer : -vTransformer;
-                forcing.y = forcing.y > 0 ? vTransformer : -vTransformer;
+                forcing.x = forcing.x > 0 ? topGhostVelocity : -topGhostVelocity;
+                forcing.y = forcing.y > 0 ? topGhostVelocity : -topGhostVelocity;
             }
         }
 
