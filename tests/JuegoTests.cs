@@ -165,6 +165,7 @@ public class JuegoTests
 
         JugarHasta("powers1: Powers: 3\npowers2: Powers: 3");
         Assert.Contains("announcer: ¡Batalla comenzando en 1!", salida.ToString());
+        Assert.Equal(20000, Buscar<FernetController>().getHP());
         jugador1.transform.position = new Vector3(1, 1, 0);
         Jugar("F", "0.5");
         Assert.True(Jugador(2).transform.position.x > 2.5f);

@@ -125,7 +125,10 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine)
         {
-            Engine.Resume(this, routine);
+            if (gameObject.activeSelf)
+            {
+                Engine.Resume(this, routine);
+            }
         }
     }
 }
